@@ -30,7 +30,6 @@ public class FeverDamage : DamageDisplayer
         SetLabel();
         yield return StartCoroutine(step1(label.transform));
         yield return StartCoroutine(step2());
-        // The fade reuses scaleDur and curveScale, so its length is 0.5 s, not fadeDur.
         yield return StartCoroutine(step3(label));
 
         // Cleared before Destroy so the pet never holds a reference to a destroyed display.
@@ -72,13 +71,13 @@ public class FeverDamage : DamageDisplayer
     private IEnumerator step3(UILabel label)
     {
         float start = Time.time;
-        float end = start + scaleDur;
+        float end = start + fadeDur;
         float lerp;
 
         while (Time.time < end)
         {
             lerp = Mathf.InverseLerp(start, end, Time.time);
-            lerp = curveScale.Evaluate(lerp);
+            lerp = curveFade.Evaluate(lerp);
 
             label.alpha = Mathf.Lerp(1f, 0f, lerp);
 
