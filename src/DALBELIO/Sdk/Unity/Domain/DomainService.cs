@@ -565,6 +565,7 @@ namespace DALBELIO.Sdk.Unity.Domain
         private void SaveToDomainConfig(string jsonString)
         {
             PlayerPrefs.SetString(SAVED_DOMAIN_CONFIG, jsonString);
+            PlayerPrefs.SetString(UPDATED_DOMAIN_TIME_MILLIS, DateTimeOffset.UtcNow.ToUnixTimeMilliseconds().ToString());
             PlayerPrefs.Save();
         }
 
@@ -575,13 +576,14 @@ namespace DALBELIO.Sdk.Unity.Domain
         }
 
         /// <summary>
-        /// 86400000 is the number of milliseconds in a day. The integer division rounds down, e.g.
-        /// 259200000 ms gives 3 days, which reaches needUpdateDays. A missing timestamp reads as 0.
+        /// Days since SaveToDomainConfig's stamp, in epoch milliseconds: 86400000 a day, rounded
+        /// down, e.g. 259200000 ms gives 3 days, which reaches needUpdateDays. A missing stamp reads
+        /// as 0, so the update is due.
         /// </summary>
         private bool needUpdateDomainConfig()
         {
-            int updateTime = PlayerPrefs.GetInt(UPDATED_DOMAIN_TIME_MILLIS, 0);
-            int days = (DateTime.Now.Millisecond - updateTime) / 86400000;
+            long updateTime = long.Parse(PlayerPrefs.GetString(UPDATED_DOMAIN_TIME_MILLIS, "0"));
+            long days = (DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() - updateTime) / 86400000;
             Debug.Log("[DALBELIO Unity SDK] Updated Days : " + days + "/" + needUpdateDays);
             return days >= needUpdateDays;
         }
