@@ -60,7 +60,8 @@ public class CompanionManager
             level++;
         }
         record.level.Value = level;
-        record.exp.Value = exp;
+        // The exp is told even when unchanged: a level up changes what it is read against.
+        record.exp.SetValueAndForceNotify(exp);
         record.skillPoint.Value += gift.skillPoinReward * quantity;
         return Observable.Return(record);
     }

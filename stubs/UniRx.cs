@@ -73,15 +73,19 @@ namespace UniRx
             get => value;
             set
             {
-                if (EqualityComparer<T>.Default.Equals(this.value, value))
+                if (!EqualityComparer<T>.Default.Equals(this.value, value))
                 {
-                    return;
+                    SetValueAndForceNotify(value);
                 }
-                this.value = value;
-                foreach (var o in observers.ToArray())
-                {
-                    o.OnNext(value);
-                }
+            }
+        }
+
+        public void SetValueAndForceNotify(T value)
+        {
+            this.value = value;
+            foreach (var o in observers.ToArray())
+            {
+                o.OnNext(value);
             }
         }
 
