@@ -8,17 +8,15 @@ using UnityEngine;
 public class TutorialControl : MonoBehaviour
 {
     public UIWidget target;
-    public TutorialManager.TutorialMode mode;
 
     Action onTap;
 
     /// <summary>
-    /// flip and extraData are for the finger's art, which is not drawn here.
+    /// mode, flip and extraData shape the finger's art and overlay, which are not drawn here.
     /// </summary>
     public void ShowFingerOnTarget(UIWidget target, TutorialManager.TutorialMode mode, Action onTap, bool flip, object extraData)
     {
         this.target = target;
-        this.mode = mode;
         this.onTap = onTap;
         transform.position = target.transform.position;
         gameObject.SetActive(true);

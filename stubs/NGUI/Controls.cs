@@ -138,31 +138,15 @@ public class UITweener : MonoBehaviour
 
     public Style style;
     public float duration = 1f;
-    protected float factor;
 }
 
 /// <summary>
-/// Moves the alpha of the widget beside it from `from` to `to` while enabled.
+/// The settings of an alpha tween; GroupDots keeps it switched off, so it never plays here.
 /// </summary>
 public class TweenAlpha : UITweener
 {
     public float from = 1f;
     public float to = 1f;
-
-    void Update()
-    {
-        factor += Time.deltaTime / duration;
-        float t = style == Style.Once ? Mathf.Clamp01(factor) : style == Style.Loop ? factor % 1f : 1f - Math.Abs(factor % 2f - 1f);
-        var widget = GetComponent<UIWidget>();
-        if (widget != null)
-        {
-            widget.alpha = Mathf.Lerp(from, to, t);
-        }
-        if (style == Style.Once && factor >= 1f)
-        {
-            enabled = false;
-        }
-    }
 }
 
 public static class NGUITools

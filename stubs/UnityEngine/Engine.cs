@@ -118,18 +118,15 @@ namespace UnityEngine
 
         internal static MethodInfo FindMethod(Type type, string name)
         {
-            lock (methods)
+            if (!methods.TryGetValue((type, name), out var found))
             {
-                if (!methods.TryGetValue((type, name), out var found))
+                for (var t = type; t != null && found == null; t = t.BaseType)
                 {
-                    for (var t = type; t != null && found == null; t = t.BaseType)
-                    {
-                        found = t.GetMethods(Members).FirstOrDefault(m => m.Name == name && m.GetParameters().Length == 0);
-                    }
-                    methods[(type, name)] = found;
+                    found = t.GetMethods(Members).FirstOrDefault(m => m.Name == name && m.GetParameters().Length == 0);
                 }
-                return found;
+                methods[(type, name)] = found;
             }
+            return found;
         }
 
         internal static void Attach(GameObject go, Component c)

@@ -49,8 +49,6 @@ namespace UnityEngine
         internal bool m_Active = true;
         public int layer;
 
-        public GameObject() : this("New Game Object") { }
-
         public GameObject(string name)
         {
             this.name = name;
@@ -198,8 +196,6 @@ namespace UnityEngine
             get => m_Parent;
             set => SetParent(value, true);
         }
-
-        public int childCount => m_Children.Count;
 
         public Transform GetChild(int index) => m_Children[index];
 
