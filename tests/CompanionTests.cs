@@ -61,17 +61,27 @@ public class CompanionTests
     }
 
     [Fact]
-    public void Job5_LockedTab_LowestRarityFirst()
+    public void Job5_LockedTab_LowestRarityFirst_DragRecyclesCells()
     {
         var page = Build();
-        CompanionManager.Instance.CompanionSettings["104"] = new CompanionSetting
+        var names = new[] { "Dana", "Eve", "Finn", "Gil", "Hana" };
+        for (int i = 0; i < names.Length; i++)
         {
-            id = "104", name = "Dana", rarity = 0, criterias = { new CompanionCriteria { itemId = Key, quantity = 1 } },
-        };
+            CompanionManager.Instance.CompanionSettings["10" + (4 + i)] = new CompanionSetting
+            {
+                id = "10" + (4 + i), name = names[i], rarity = i == 0 ? 0 : 3 + i, criterias = { new CompanionCriteria { itemId = Key, quantity = 1 } },
+            };
+        }
         page.SetupPage();
         Tap(page.btnLocked);
-        Assert.Equal(new[] { "Dana", "Cora" }, Names());
+        Assert.Equal(new[] { "Dana", "Cora", "Eve", "Finn" }, Names());
         Assert.Equal(new[] { "Key 0/1" }, Bars(Cell(0)));
+
+        // Six companions in four cells: a drag up past the end, then down past the start.
+        page.scrollModule.gameObject.SendMessage("OnDrag", new Vector2(0f, 1000f));
+        Assert.Equal(new[] { "Eve", "Finn", "Gil", "Hana" }, Names());
+        page.scrollModule.gameObject.SendMessage("OnDrag", new Vector2(0f, -1000f));
+        Assert.Equal(new[] { "Dana", "Cora", "Eve", "Finn" }, Names());
     }
 
     [Fact]

@@ -41,7 +41,7 @@ namespace UnityEngine
         private static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
         private static readonly List<Coroutine> coroutines = new List<Coroutine>();
         private static readonly List<(Object obj, float at)> pendingDestroy = new List<(Object, float)>();
-        private static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
+        private static readonly Dictionary<(Type, string, int), MethodInfo> methods = new Dictionary<(Type, string, int), MethodInfo>();
         private static int frameCount;
 
         /// <summary>
@@ -99,16 +99,16 @@ namespace UnityEngine
         /// Calls a parameterless method of that name, private or not, as Unity calls its messages.
         /// An exception is logged and the frame goes on, as in Unity.
         /// </summary>
-        internal static void Call(MonoBehaviour target, string name)
+        internal static void Call(MonoBehaviour target, string name, params object[] args)
         {
-            var method = FindMethod(target.GetType(), name);
+            var method = FindMethod(target.GetType(), name, args.Length);
             if (method == null)
             {
                 return;
             }
             try
             {
-                method.Invoke(target, null);
+                method.Invoke(target, args);
             }
             catch (TargetInvocationException e)
             {
@@ -116,15 +116,15 @@ namespace UnityEngine
             }
         }
 
-        internal static MethodInfo FindMethod(Type type, string name)
+        internal static MethodInfo FindMethod(Type type, string name, int arity = 0)
         {
-            if (!methods.TryGetValue((type, name), out var found))
+            if (!methods.TryGetValue((type, name, arity), out var found))
             {
                 for (var t = type; t != null && found == null; t = t.BaseType)
                 {
-                    found = t.GetMethods(Members).FirstOrDefault(m => m.Name == name && m.GetParameters().Length == 0);
+                    found = t.GetMethods(Members).FirstOrDefault(m => m.Name == name && m.GetParameters().Length == arity);
                 }
-                methods[(type, name)] = found;
+                methods[(type, name, arity)] = found;
             }
             return found;
         }

@@ -107,9 +107,10 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// Calls the named method on each script of this object, as NGUI's camera does for a tap.
+        /// Calls the named method on each script of this object, as NGUI's camera does for a tap, or
+        /// with the value, as it does for a drag's delta.
         /// </summary>
-        public void SendMessage(string methodName)
+        public void SendMessage(string methodName, object value = null)
         {
             if (!activeInHierarchy)
             {
@@ -119,7 +120,7 @@ namespace UnityEngine
             {
                 if (c is MonoBehaviour mb && !mb.m_Destroyed)
                 {
-                    Engine.Call(mb, methodName);
+                    Engine.Call(mb, methodName, value == null ? new object[0] : new[] { value });
                 }
             }
         }
