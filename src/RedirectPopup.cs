@@ -11,12 +11,10 @@ public enum RestorePageId
 public class RedirectPopup : PopupPageContainer
 {
     public UILabel descLabel;
-    public RedirectData data;
     public RestorePageId restorePageId;
 
     public void setupPopup(RedirectData data, Hashtable extraData)
     {
-        this.data = data;
         restorePageId = (RestorePageId)extraData["page_id"];
         descLabel.text = Localization.Get(data.description);
     }

@@ -61,8 +61,6 @@ namespace UniRx
         private T value;
         private readonly List<IObserver<T>> observers = new List<IObserver<T>>();
 
-        public ReactiveProperty() { }
-
         public ReactiveProperty(T initialValue)
         {
             value = initialValue;

@@ -20,8 +20,6 @@ namespace games.dalbelio.sdk
         public static string token = "";
         // The sign-in portal's reply to openURL (the deep link it sends back), set by the host.
         public static string reply;
-        // Billing answers unpaid unless a test sets paid.
-        public static bool paid;
         // The last URL opened, and the payment it was for.
         public static string url, paymentId, serviceToken;
 
@@ -131,7 +129,7 @@ namespace games.dalbelio.sdk
             H365UnitySDK.url = url;
             H365UnitySDK.paymentId = paymentId;
             H365UnitySDK.serviceToken = serviceToken;
-            callback.Invoke(paid ? "onSuccess" : "onFailure", new object[] { paid ? "paid" : "unpaid" });
+            callback.Invoke("onFailure", new object[] { "unpaid" });
         }
     }
 }

@@ -75,15 +75,15 @@ public class UISlider : MonoBehaviour
 {
     public List<EventDelegate> onChange = new List<EventDelegate>();
     public int numberOfSteps;
-    [SerializeField] private float mValue = 1f;
+    [SerializeField] private float rawValue = 1f;
 
     public float value
     {
-        get => numberOfSteps > 1 ? Mathf.Round(mValue * (numberOfSteps - 1)) / (numberOfSteps - 1) : mValue;
+        get => numberOfSteps > 1 ? Mathf.Round(rawValue * (numberOfSteps - 1)) / (numberOfSteps - 1) : rawValue;
         set
         {
             float before = this.value;
-            mValue = Mathf.Clamp01(value);
+            rawValue = Mathf.Clamp01(value);
             if (before != this.value)
             {
                 EventDelegate.Execute(onChange);
@@ -134,7 +134,7 @@ public class UIGrid : MonoBehaviour
 
 public class UITweener : MonoBehaviour
 {
-    public enum Style { Once, Loop, PingPong }
+    public enum Style { PingPong }
 
     public Style style;
     public float duration = 1f;

@@ -44,7 +44,7 @@ public class UISprite : UIWidget
 
 public class UILabel : UIWidget
 {
-    public enum Overflow { ShrinkContent, ClampContent, ResizeFreely, ResizeHeight }
+    public enum Overflow { ResizeFreely }
 
     public string text = "";
     public Font trueTypeFont;

@@ -17,11 +17,11 @@ namespace UnityEngine
 
     public sealed class WaitForSeconds : YieldInstruction
     {
-        internal readonly float m_Seconds;
+        internal readonly float seconds;
 
         public WaitForSeconds(float seconds)
         {
-            m_Seconds = seconds;
+            this.seconds = seconds;
         }
     }
 
@@ -229,7 +229,7 @@ namespace UnityEngine
             c.waitFrame = frameCount;
             if (c.wait is WaitForSeconds w)
             {
-                c.resumeAt = Time.time + w.m_Seconds;
+                c.resumeAt = Time.time + w.seconds;
             }
             if (c.wait is Coroutine child && child.done)
             {
@@ -335,17 +335,11 @@ namespace UnityEngine
 
         /// <summary>
         /// Instantiate: the object's whole tree with new components whose serialised fields are
-        /// copied, references inside the tree pointed at their clones. Assets are copied alone.
+        /// copied, references inside the tree pointed at their clones.
         /// </summary>
         internal static Object Clone(Object original, Transform parent)
         {
-            var root = original is Component oc ? oc.gameObject : original as GameObject;
-            if (root is null)
-            {
-                var copy = (Object)typeof(object).GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(original, null);
-                copy.name = original.name + "(Clone)";
-                return copy;
-            }
+            var root = original is Component oc ? oc.gameObject : (GameObject)original;
             var map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
             var clone = CloneTree(root, map);
             clone.name = root.name + "(Clone)";

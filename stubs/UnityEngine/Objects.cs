@@ -28,14 +28,9 @@ namespace UnityEngine
 
         public static bool operator !=(Object a, Object b) => !(a == b);
 
-        public static implicit operator bool(Object o) => !(o is null) && !o.m_Destroyed;
-
         public override bool Equals(object other) => other is Object o ? this == o : other == null && m_Destroyed;
 
         public override int GetHashCode() => base.GetHashCode();
-
-        public override string ToString() => name;
-
         public static T Instantiate<T>(T original) where T : Object => (T)Engine.Clone(original, null);
 
         public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Engine.Clone(original, parent);
@@ -92,9 +87,9 @@ namespace UnityEngine
         {
             foreach (RequireComponent r in type.GetCustomAttributes(typeof(RequireComponent), true))
             {
-                if (GetComponent(r.m_Type0) == null)
+                if (GetComponent(r.type) == null)
                 {
-                    AddComponent(r.m_Type0);
+                    AddComponent(r.type);
                 }
             }
             var c = (Component)Activator.CreateInstance(type, true);
