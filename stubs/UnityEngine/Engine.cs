@@ -96,7 +96,8 @@ namespace UnityEngine
         private static bool IsLive(MonoBehaviour b) => !b.m_Destroyed && b.m_Enabled && b.gameObject.activeInHierarchy;
 
         /// <summary>
-        /// Calls a parameterless method of that name, private or not, as Unity calls its messages.
+        /// Calls the method of that name that takes these arguments, private or not, as Unity calls its
+        /// messages.
         /// An exception is logged and the frame goes on, as in Unity.
         /// </summary>
         internal static void Call(MonoBehaviour target, string name, params object[] args)
