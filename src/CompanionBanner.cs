@@ -31,6 +31,8 @@ public class CompanionBanner : MonoBehaviour
     public UIButton trainBtn;
 
     List<CompanionUnlockConditionBar> unlockBarList = new List<CompanionUnlockConditionBar>();
+    // The level, skill point and exp bindings of the companion the row shows now.
+    List<IDisposable> recordBindings = new List<IDisposable>();
 
     /// <summary>
     /// displayUnlock picks the layout: true shows the collected layout, false shows the locked
@@ -42,21 +44,24 @@ public class CompanionBanner : MonoBehaviour
         string id = companionSetting.id;
         this.companionBossListPage = companionBossListPage;
 
+        // A recycled row drops the bindings of the companion it showed before.
+        recordBindings.ForEach(binding => binding.Dispose());
+        recordBindings.Clear();
+
         // record stays null when the player does not own the companion, so no level, skill point
         // or exp bindings are made here.
         if(CompanionManager.Instance.UserCompanions.TryGetValue(id, out var record))
         {
-            // AddTo(this) ties each subscription to this banner's lifetime, not to one import, so
-            // each re-import on a recycled row adds another binding.
+            // Each binding lasts until the row is re-imported or destroyed.
             record.skillPoint.Subscribe(change =>
             {
                 skillPointLB.text = change.ToString();
-            }).AddTo(this);
+            }).AddTo(recordBindings);
 
             record.level.Subscribe(change =>
             {
                 levellLB.text = change.ToString();
-            }).AddTo(this);
+            }).AddTo(recordBindings);
 
             CompanionSettingHelper.GetCurrentExp(record).Subscribe(change =>
             {
@@ -70,7 +75,14 @@ public class CompanionBanner : MonoBehaviour
                     // 100 shows full, not 1.5.
                     bossExpBar.value = Mathf.Clamp01(change / CompanionSettingHelper.NextLevelExpRequired(record));
                 }
-            }).AddTo(this);
+            }).AddTo(recordBindings);
+        }
+        else
+        {
+            // An unowned companion has no level, skill points or exp to show.
+            levellLB.text = "";
+            skillPointLB.text = "";
+            bossExpBar.value = 0;
         }
 
         nameLB.text = companionSetting.name;
@@ -149,9 +161,13 @@ public class CompanionBanner : MonoBehaviour
     public void OnUnlockClicked()
     {
         var request = CompanionManager.Instance.UnlockCompanion(companionSetting.id);
-        // A failed unlock is dropped without any message; on success the collected tab is rebuilt
-        // so the new companion appears there.
-        request.CatchIgnore().Subscribe(r =>
+        // The collected tab is rebuilt either way: on success the new companion appears there; a
+        // failed unlock, refused without a message, shows the companion where it now stands and
+        // lets CheckTutorial lift the touch blocker that the tutorial's unlock tap set.
+        request.Subscribe(r =>
+        {
+            companionBossListPage.OnCollectedBtnClicked();
+        }, error =>
         {
             companionBossListPage.OnCollectedBtnClicked();
         }).AddTo(this);
@@ -181,5 +197,6 @@ public class CompanionBanner : MonoBehaviour
 
     void OnDestroy()
     {
+        recordBindings.ForEach(binding => binding.Dispose());
     }
 }

@@ -1,5 +1,6 @@
 // Stand-in of UniRx (namespace UniRx): reactive properties, one-value and error observables,
-// Subscribe with an action, CatchIgnore, and AddTo, which ends a subscription with its GameObject.
+// Subscribe with an action (and one for errors), CatchIgnore, and AddTo, which ends a subscription
+// with its GameObject or hands it to a collection.
 using System;
 using System.Collections.Generic;
 using System.Runtime.ExceptionServices;
@@ -121,6 +122,9 @@ namespace UniRx
         public static IDisposable Subscribe<T>(this IObservable<T> source, Action<T> onNext) =>
             source.Subscribe(new Observer<T>(onNext, e => ExceptionDispatchInfo.Capture(e).Throw(), null));
 
+        public static IDisposable Subscribe<T>(this IObservable<T> source, Action<T> onNext, Action<Exception> onError) =>
+            source.Subscribe(new Observer<T>(onNext, onError, null));
+
         /// <summary>
         /// An error ends the stream silently.
         /// </summary>
@@ -134,6 +138,12 @@ namespace UniRx
         {
             var trigger = component.GetComponent<ObservableDestroyTrigger>() ?? component.gameObject.AddComponent<ObservableDestroyTrigger>();
             trigger.disposables.Add(disposable);
+            return disposable;
+        }
+
+        public static T AddTo<T>(this T disposable, ICollection<IDisposable> container) where T : IDisposable
+        {
+            container.Add(disposable);
             return disposable;
         }
     }

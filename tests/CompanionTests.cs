@@ -108,6 +108,11 @@ public class CompanionTests
         Tap(gift.closeBtn);
         Assert.True(gift == null);
         Assert.Equal("guide_msg_companion_1.02", Guide);
+
+        // The row that showed Bella shows Cora: Bella's bindings are gone, Cora's labels empty.
+        Tap(Page.btnLocked);
+        Record(Bella).skillPoint.Value = 9;
+        Assert.Equal(("Cora", "", ""), (Cell(0).nameLB.text, Cell(0).levellLB.text, Cell(0).skillPointLB.text));
     }
 
     [Fact]
@@ -115,9 +120,11 @@ public class CompanionTests
     {
         Open();
         Game.playerInfo.itemDict[Shard].ItemQTY = 2; // Bella's criterion is open again
-        Tap(Cell(0).unlockBtn);
+        GuideThenFinger("guide_msg_companion_1.02", Cell(0).unlockBtn);
         Assert.False(CompanionManager.Instance.UserCompanions.ContainsKey(Bella));
-        Assert.Equal("completed", Layout(Cell(0)));
+        // The list is rebuilt without Bella, and the tutorial's touch blocker is lifted.
+        Assert.Equal(new[] { "Alice" }, Names());
+        Assert.False(Game.pageManager.touchBlocker.activeSelf);
         Assert.Null(PopupAlert.current);
     }
 
