@@ -28,7 +28,7 @@ public class SdkMobileTests
         URLUtility.GetDeepLinkURL(Application.identifier, new Dictionary<string, string> { { key, value } });
 
     [Fact]
-    public void NativeBridge_EachAnswerReachesTheLatestHandler()
+    public void NativeBridge_EachAnswerReachesItsCallsHandler()
     {
         H365UnitySDK.reply = Reply("token", "t");
         var helper = new AndroidDeepLinkHelper();
@@ -38,7 +38,7 @@ public class SdkMobileTests
         helper.CleanToken(answers.Add);
         helper.GetToken(answers.Add);
         helper.OpenURL("https://portal.example/login", answers.Add);
-        // The payment call clears the handler: its unpaid answer reaches no one.
+        // The payment call gives no handler: its unpaid answer reaches no one.
         helper.OpenURLForPayment("https://portal.example/pay", "p1", "abc");
         Assert.Equal(new[] { "abc", "abc", "token cleaned", "", H365UnitySDK.reply }, answers);
         Assert.Equal(("https://portal.example/pay", "p1"), (H365UnitySDK.url, H365UnitySDK.paymentId));

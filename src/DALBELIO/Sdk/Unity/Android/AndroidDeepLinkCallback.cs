@@ -6,8 +6,8 @@ namespace DALBELIO.Sdk.Unity.Android
     public class AndroidDeepLinkCallback : AndroidJavaProxy
     {
         /// <summary>
-        /// Native code calls onSuccess and onFailure, and both go to the same callback. The caller
-        /// cannot tell failure from success except by the string.
+        /// Native code calls onSuccess and onFailure, and both go to the same callback, if there is
+        /// one. The caller cannot tell failure from success except by the string.
         /// </summary>
         private Action<string> m_callback;
 
@@ -31,7 +31,7 @@ namespace DALBELIO.Sdk.Unity.Android
 
         private void HandleCallback(string result)
         {
-            this.m_callback(result);
+            this.m_callback?.Invoke(result);
         }
     }
 }

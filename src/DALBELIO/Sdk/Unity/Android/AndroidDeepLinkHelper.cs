@@ -5,16 +5,15 @@ using UnityEngine;
 namespace DALBELIO.Sdk.Unity.Android
 {
     /// <summary>
-    /// Wraps the static methods of the native SDK class. Every call replaces one static handler, so
-    /// only the most recent callback is live.
+    /// Wraps the static methods of the native SDK class. Each call hands its own handler to its
+    /// proxy, so each native answer reaches the handler of the call it answers.
     /// </summary>
     public class AndroidDeepLinkHelper : IDeepLinkHelper
     {
         private AndroidJavaObject unityActivity;
         private AndroidJavaObject native;
         /// <summary>
-        /// Static and shared by every call and every instance. If a second call is made before the
-        /// first answers, the first result reaches the second caller's handler.
+        /// The handler of the call being made, taken by that call's proxy.
         /// </summary>
         private static Action<string> m_onDeepLinkActivated;
 
@@ -30,15 +29,6 @@ namespace DALBELIO.Sdk.Unity.Android
         }
 
         /// <summary>
-        /// Every proxy routes here, so results are dispatched to whatever handler is current when
-        /// native code answers, not to the one set at call time.
-        /// </summary>
-        private static void OnDeepLinkActivated(string url)
-        {
-            m_onDeepLinkActivated?.Invoke(url);
-        }
-
-        /// <summary>
         /// Initialize the device information.
         /// </summary>
         /// <param name="onDeepLinkActivated">
@@ -48,7 +38,7 @@ namespace DALBELIO.Sdk.Unity.Android
         public void InitDeviceInfo(Action<string> onDeepLinkActivated)
         {
             m_onDeepLinkActivated = onDeepLinkActivated;
-            native.CallStatic("initDeviceInfo", unityActivity, new AndroidDeepLinkCallback(OnDeepLinkActivated));
+            native.CallStatic("initDeviceInfo", unityActivity, new AndroidDeepLinkCallback(m_onDeepLinkActivated));
         }
 
         /// <summary>
@@ -57,11 +47,10 @@ namespace DALBELIO.Sdk.Unity.Android
         /// <param name="onDeepLinkActivated">Result parameter in string</param>
         public void GetSSAID(Action<string> onDeepLinkActivated)
         {
-            // InitDeviceInfo in MobileBridge calls this and GetAppSetId back to back. The later
-            // call replaces the handler, so the SSAID result can be handled by the App Set ID
-            // callback.
+            // InitDeviceInfo in MobileBridge calls this and GetAppSetId back to back; each answer
+            // reaches its own call's handler.
             m_onDeepLinkActivated = onDeepLinkActivated;
-            native.CallStatic("getSSAID", unityActivity, new AndroidDeepLinkCallback(OnDeepLinkActivated));
+            native.CallStatic("getSSAID", unityActivity, new AndroidDeepLinkCallback(m_onDeepLinkActivated));
         }
 
         /// <summary>
@@ -72,7 +61,7 @@ namespace DALBELIO.Sdk.Unity.Android
         {
             m_onDeepLinkActivated = onDeepLinkActivated;
             // Unlike most calls, no activity is passed here.
-            native.CallStatic("getGAID", new AndroidDeepLinkCallback(OnDeepLinkActivated));
+            native.CallStatic("getGAID", new AndroidDeepLinkCallback(m_onDeepLinkActivated));
         }
 
         /// <summary>
@@ -82,7 +71,7 @@ namespace DALBELIO.Sdk.Unity.Android
         public void GetAppSetId(Action<string> onDeepLinkActivated)
         {
             m_onDeepLinkActivated = onDeepLinkActivated;
-            native.CallStatic("getAppSetId", new AndroidDeepLinkCallback(OnDeepLinkActivated));
+            native.CallStatic("getAppSetId", new AndroidDeepLinkCallback(m_onDeepLinkActivated));
         }
 
         /// <summary>
@@ -93,7 +82,7 @@ namespace DALBELIO.Sdk.Unity.Android
         public void SetLanguage(string languageCode, Action<string> onDeepLinkActivated)
         {
             m_onDeepLinkActivated = onDeepLinkActivated;
-            native.CallStatic("setLanguage", unityActivity, languageCode, new AndroidDeepLinkCallback(OnDeepLinkActivated));
+            native.CallStatic("setLanguage", unityActivity, languageCode, new AndroidDeepLinkCallback(m_onDeepLinkActivated));
         }
 
         /// <summary>
@@ -121,7 +110,7 @@ namespace DALBELIO.Sdk.Unity.Android
             m_onDeepLinkActivated = onDeepLinkActivated;
             // Native code takes the arguments in this exact order, and no activity is passed.
             native.CallStatic("setPortalConfig",
-                redeemCodePageUrl, topUpPageUrl, webSiteUrl, faqPageUrl, noticePageUrl, adsPageUrl, contactUsEmail, new AndroidDeepLinkCallback(OnDeepLinkActivated)
+                redeemCodePageUrl, topUpPageUrl, webSiteUrl, faqPageUrl, noticePageUrl, adsPageUrl, contactUsEmail, new AndroidDeepLinkCallback(m_onDeepLinkActivated)
             );
         }
 
@@ -135,7 +124,7 @@ namespace DALBELIO.Sdk.Unity.Android
         public void SetEnvironment(string domain, string apiDomain, string loginDomain, Action<string> onDeepLinkActivated)
         {
             m_onDeepLinkActivated = onDeepLinkActivated;
-            native.CallStatic("setEnvironment", domain, apiDomain, loginDomain, new AndroidDeepLinkCallback(OnDeepLinkActivated));
+            native.CallStatic("setEnvironment", domain, apiDomain, loginDomain, new AndroidDeepLinkCallback(m_onDeepLinkActivated));
         }
 
         /// <summary>
@@ -147,7 +136,7 @@ namespace DALBELIO.Sdk.Unity.Android
         public void SetUserProfile(string userId, string userSn, Action<string> onDeepLinkActivated)
         {
             m_onDeepLinkActivated = onDeepLinkActivated;
-            native.CallStatic("setUserProfile", userId, userSn, new AndroidDeepLinkCallback(OnDeepLinkActivated));
+            native.CallStatic("setUserProfile", userId, userSn, new AndroidDeepLinkCallback(m_onDeepLinkActivated));
         }
 
         /// <summary>
@@ -158,7 +147,7 @@ namespace DALBELIO.Sdk.Unity.Android
         {
             m_onDeepLinkActivated = onDeepLinkActivated;
             // The false flag is passed to native code as is.
-            native.CallStatic("initFloatBall", unityActivity, false, new AndroidDeepLinkCallback(OnDeepLinkActivated));
+            native.CallStatic("initFloatBall", unityActivity, false, new AndroidDeepLinkCallback(m_onDeepLinkActivated));
         }
 
         /// <summary>
@@ -168,7 +157,7 @@ namespace DALBELIO.Sdk.Unity.Android
         public void ShowFloatingBall(Action<string> onDeepLinkActivated)
         {
             m_onDeepLinkActivated = onDeepLinkActivated;
-            native.CallStatic("showFloatingBall", unityActivity, new AndroidDeepLinkCallback(OnDeepLinkActivated));
+            native.CallStatic("showFloatingBall", unityActivity, new AndroidDeepLinkCallback(m_onDeepLinkActivated));
         }
 
         /// <summary>
@@ -178,7 +167,7 @@ namespace DALBELIO.Sdk.Unity.Android
         public void HideFloatingBall(Action<string> onDeepLinkActivated)
         {
             m_onDeepLinkActivated = onDeepLinkActivated;
-            native.CallStatic("hideFloatingBall", new AndroidDeepLinkCallback(OnDeepLinkActivated));
+            native.CallStatic("hideFloatingBall", new AndroidDeepLinkCallback(m_onDeepLinkActivated));
         }
 
         /// <summary>
@@ -189,7 +178,7 @@ namespace DALBELIO.Sdk.Unity.Android
         public void OpenURL(string url, Action<string> onDeepLinkActivated)
         {
             m_onDeepLinkActivated = onDeepLinkActivated;
-            native.CallStatic("openURL", unityActivity, url, new AndroidDeepLinkCallback(OnDeepLinkActivated));
+            native.CallStatic("openURL", unityActivity, url, new AndroidDeepLinkCallback(m_onDeepLinkActivated));
         }
 
         /// <summary>
@@ -201,10 +190,10 @@ namespace DALBELIO.Sdk.Unity.Android
         /// <param name="url">URL</param>
         public void OpenURLForPayment(string url, string paymentId, string serviceToken)
         {
-            // The handler is cleared, so any native result of the payment open is dropped. The
+            // No handler is given, so any native result of the payment open is dropped. The
             // payment result returns to the game through a new deep link instead.
             m_onDeepLinkActivated = null;
-            native.CallStatic("openURLForPayment", unityActivity, url, paymentId, serviceToken, new AndroidDeepLinkCallback(OnDeepLinkActivated));
+            native.CallStatic("openURLForPayment", unityActivity, url, paymentId, serviceToken, new AndroidDeepLinkCallback(m_onDeepLinkActivated));
         }
 
         /// <summary>
@@ -217,7 +206,7 @@ namespace DALBELIO.Sdk.Unity.Android
             m_onDeepLinkActivated = onDeepLinkActivated;
             // The new token is stored in native preferences. MobileBridge updates its cache only
             // in this callback.
-            native.CallStatic("setTokenToPreference", unityActivity, serviceToken, new AndroidDeepLinkCallback(OnDeepLinkActivated));
+            native.CallStatic("setTokenToPreference", unityActivity, serviceToken, new AndroidDeepLinkCallback(m_onDeepLinkActivated));
         }
 
         /// <summary>
@@ -227,7 +216,7 @@ namespace DALBELIO.Sdk.Unity.Android
         public void GetToken(Action<string> onDeepLinkActivated)
         {
             m_onDeepLinkActivated = onDeepLinkActivated;
-            native.CallStatic("getTokenFromPreference", unityActivity, new AndroidDeepLinkCallback(OnDeepLinkActivated));
+            native.CallStatic("getTokenFromPreference", unityActivity, new AndroidDeepLinkCallback(m_onDeepLinkActivated));
         }
 
         /// <summary>
@@ -236,10 +225,9 @@ namespace DALBELIO.Sdk.Unity.Android
         /// <param name="onDeepLinkActivated">Result parameter in string</param>
         public void CleanToken(Action<string> onDeepLinkActivated)
         {
-            // MobileBridge passes null here, which also clears any pending handler from an earlier
-            // call.
+            // MobileBridge passes null here, so the answer is dropped.
             m_onDeepLinkActivated = onDeepLinkActivated;
-            native.CallStatic("cleanTokenFromPreference", unityActivity, new AndroidDeepLinkCallback(OnDeepLinkActivated));
+            native.CallStatic("cleanTokenFromPreference", unityActivity, new AndroidDeepLinkCallback(m_onDeepLinkActivated));
         }
 
         /// <summary>
@@ -250,7 +238,7 @@ namespace DALBELIO.Sdk.Unity.Android
         public void ShowAdsOverlay(string serviceId, Action<string> onDeepLinkActivated)
         {
             m_onDeepLinkActivated = onDeepLinkActivated;
-            native.CallStatic("showAdsOverlay", unityActivity, serviceId, new AndroidDeepLinkCallback(OnDeepLinkActivated));
+            native.CallStatic("showAdsOverlay", unityActivity, serviceId, new AndroidDeepLinkCallback(m_onDeepLinkActivated));
         }
 
         /// <summary>
@@ -262,7 +250,7 @@ namespace DALBELIO.Sdk.Unity.Android
         {
             m_onDeepLinkActivated = onDeepLinkActivated;
             native.CallStatic("setVersion",
-                unityActivity, version, new AndroidDeepLinkCallback(OnDeepLinkActivated)
+                unityActivity, version, new AndroidDeepLinkCallback(m_onDeepLinkActivated)
             );
         }
 
@@ -274,7 +262,7 @@ namespace DALBELIO.Sdk.Unity.Android
         {
             m_onDeepLinkActivated = onDeepLinkActivated;
             native.CallStatic("getChannel",
-                unityActivity, new AndroidDeepLinkCallback(OnDeepLinkActivated)
+                unityActivity, new AndroidDeepLinkCallback(m_onDeepLinkActivated)
             );
         }
     }
