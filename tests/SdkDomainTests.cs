@@ -73,6 +73,14 @@ public class SdkDomainTests
             Assert.Equal(new[] { false }, answers);
         }
         Assert.Equal(requests, s.Requests.Count);
+
+        // Every config URL dead: false, and a later check tries again.
+        s.Routes.Remove("/c");
+        PlayerPrefs.DeleteAll();
+        var offline = new DomainService(Production, SdkHost.Create());
+        Assert.Equal(new[] { false }, Check(offline));
+        s.Routes["/c"] = (200, Conf(s, new[] { s.Url + "/l1" }, new[] { s.Url + "/a1" }));
+        Assert.Equal(new[] { true }, Check(offline));
     }
 
     [Fact]

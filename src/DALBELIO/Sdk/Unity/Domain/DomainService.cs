@@ -351,8 +351,8 @@ namespace DALBELIO.Sdk.Unity.Domain
         /// <summary>
         /// Tries the first URL in the list. On failure it removes that URL and recurses, which
         /// mutates the list passed in, so callers hand over a copy (ToList). When every URL fails
-        /// the callback is never invoked, and the chain that waits on it simply stops. An empty
-        /// list throws at First().
+        /// the callback is never invoked, and the domain-ready callback gets false instead, so a
+        /// later CheckSavedDomainAvailable tries again. An empty list throws at First().
         /// </summary>
         private void DownloadLatestDomainConfig(List<string> configUrlList, Action<RawResponse> callback) {
             string currentCheckConfigUrl = configUrlList.First();
@@ -377,6 +377,11 @@ namespace DALBELIO.Sdk.Unity.Domain
                     else
                     {
                         Debug.LogError("[DALBELIO Unity SDK] All Config Urls Are Dead");
+                        if (domainReadyCallback != null)
+                        {
+                            domainReadyCallback(false);
+                            domainReadyCallback = null;
+                        }
                     }
                 }
             }, m_monoBehaviour);
