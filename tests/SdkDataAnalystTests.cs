@@ -1,6 +1,7 @@
 using AppsFlyerSDK;
 using DALBELIO.Sdk.Unity.DataAnalyst;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -50,5 +51,18 @@ public class SdkDataAnalystTests
         Assert.Equal(new[] { AFInAppEvents.LEVEL_ACHIEVED, "gift_sent" }, AppsFlyer.events.Select(e => e.Key));
         Assert.Equal(new Dictionary<string, string> { { AFInAppEvents.LEVEL, "3" }, { AFInAppEvents.SCORE, "90" } }, AppsFlyer.events[0].Value);
         Assert.Equal("sng_show_ads", SingularSDK.events.Single().Key);
+
+        // On a device whose decimal separator is a comma, the price still reads 1.5.
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        manager.SetAppsflyerOn(true);
+        manager.InitiatedCheckout("gem", "Gems", 1.5, "EUR", 2);
+        CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
+        Assert.Equal(("1.5", "1.5"), (AppsFlyer.events.Last().Value[AFInAppEvents.PRICE], SingularSDK.events.Last().Value["sng_attr_price"]));
+
+        // Without the key resource Singular still starts.
+        Resources.Register("appsflyer_key", null);
+        SingularSDK.initialized = false;
+        new DataAnalystManager(new GameObject("analyst"));
+        Assert.True(SingularSDK.initialized);
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 
 namespace DALBELIO.Sdk.Unity.DataAnalyst
@@ -112,7 +113,7 @@ namespace DALBELIO.Sdk.Unity.DataAnalyst
             try
             {
                 var eventValues = new Dictionary<string, object>();
-                eventValues.Add("sng_attr_price", price.ToString());
+                eventValues.Add("sng_attr_price", price.ToString(CultureInfo.InvariantCulture));
                 eventValues.Add("sng_attr_content_id", itemId);
                 eventValues.Add("sng_attr_content_type", itemName);
                 eventValues.Add("sng_attr_currency", currency);

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 
 namespace DALBELIO.Sdk.Unity.DataAnalyst {
@@ -219,9 +220,8 @@ namespace DALBELIO.Sdk.Unity.DataAnalyst {
 			try
 			{
 				var eventValues = new Dictionary<string, string> ();
-				// double.ToString uses the current culture, so the decimal separator can differ
-				// between devices, e.g. "1.5" or "1,5".
-				var priceString = price.ToString();
+				// The invariant culture gives "1.5" on every device, never "1,5".
+				var priceString = price.ToString(CultureInfo.InvariantCulture);
 				var quantityString = quantity.ToString();
 				eventValues.Add(AppsFlyerSDK.AFInAppEvents.PRICE, priceString);
 				eventValues.Add(AppsFlyerSDK.AFInAppEvents.CONTENT_ID, itemId);
@@ -332,7 +332,8 @@ namespace DALBELIO.Sdk.Unity.DataAnalyst {
 
 		private AppsFlyerKey ReadAppsFlyerKey()
 		{
-			string config = (Resources.Load("appsflyer_key") as TextAsset).text;
+			// Without the text asset config is null and so is the key, which the constructor reports.
+			string config = (Resources.Load("appsflyer_key") as TextAsset)?.text;
 			return JsonUtility.FromJson<AppsFlyerKey> (config);
 		}
 		
