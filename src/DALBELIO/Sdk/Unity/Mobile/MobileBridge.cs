@@ -365,7 +365,7 @@ namespace DALBELIO.Sdk.Unity.Mobile
             url += ("&" + query);
 
             // Add result parameters that sent back to game
-            UnityWebRequest request = UnityWebRequest.Get(url);
+            using UnityWebRequest request = UnityWebRequest.Get(url);
 
             // Additional payment url parameters
             request.SetRequestHeader("paymentId", paymentId);
