@@ -20,13 +20,8 @@ public class BlackOutside : MonoBehaviour
 		{
 			tex = Resources.Load<Texture2D>("Textures/Out_Border");
 
-			UITexture texBG = imgL;
-			UITexture texL = imgR;
-			UITexture texR = imgT;
 			// All four border textures end up set to the same texture.
-			Texture texT = texL.mainTexture = imgB.mainTexture = tex;
-			texR.mainTexture = texT;
-			texBG.mainTexture = texT;
+			imgL.mainTexture = imgR.mainTexture = imgT.mainTexture = imgB.mainTexture = tex;
 		}
 	}
 }
