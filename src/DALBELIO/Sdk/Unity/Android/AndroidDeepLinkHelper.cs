@@ -12,10 +12,6 @@ namespace DALBELIO.Sdk.Unity.Android
     {
         private AndroidJavaObject unityActivity;
         private AndroidJavaObject native;
-        /// <summary>
-        /// The handler of the call being made, taken by that call's proxy.
-        /// </summary>
-        private static Action<string> m_onDeepLinkActivated;
 
         public AndroidDeepLinkHelper()
         {
@@ -37,8 +33,7 @@ namespace DALBELIO.Sdk.Unity.Android
         /// </param>
         public void InitDeviceInfo(Action<string> onDeepLinkActivated)
         {
-            m_onDeepLinkActivated = onDeepLinkActivated;
-            native.CallStatic("initDeviceInfo", unityActivity, new AndroidDeepLinkCallback(m_onDeepLinkActivated));
+            native.CallStatic("initDeviceInfo", unityActivity, new AndroidDeepLinkCallback(onDeepLinkActivated));
         }
 
         /// <summary>
@@ -49,8 +44,7 @@ namespace DALBELIO.Sdk.Unity.Android
         {
             // InitDeviceInfo in MobileBridge calls this and GetAppSetId back to back; each answer
             // reaches its own call's handler.
-            m_onDeepLinkActivated = onDeepLinkActivated;
-            native.CallStatic("getSSAID", unityActivity, new AndroidDeepLinkCallback(m_onDeepLinkActivated));
+            native.CallStatic("getSSAID", unityActivity, new AndroidDeepLinkCallback(onDeepLinkActivated));
         }
 
         /// <summary>
@@ -59,9 +53,8 @@ namespace DALBELIO.Sdk.Unity.Android
         /// <param name="onDeepLinkActivated">Result parameter in string</param>
         public void GetGAID(Action<string> onDeepLinkActivated)
         {
-            m_onDeepLinkActivated = onDeepLinkActivated;
             // Unlike most calls, no activity is passed here.
-            native.CallStatic("getGAID", new AndroidDeepLinkCallback(m_onDeepLinkActivated));
+            native.CallStatic("getGAID", new AndroidDeepLinkCallback(onDeepLinkActivated));
         }
 
         /// <summary>
@@ -70,8 +63,7 @@ namespace DALBELIO.Sdk.Unity.Android
         /// <param name="onDeepLinkActivated">Result parameter in string</param>
         public void GetAppSetId(Action<string> onDeepLinkActivated)
         {
-            m_onDeepLinkActivated = onDeepLinkActivated;
-            native.CallStatic("getAppSetId", new AndroidDeepLinkCallback(m_onDeepLinkActivated));
+            native.CallStatic("getAppSetId", new AndroidDeepLinkCallback(onDeepLinkActivated));
         }
 
         /// <summary>
@@ -81,8 +73,7 @@ namespace DALBELIO.Sdk.Unity.Android
         /// <param name="onDeepLinkActivated">Result parameter in string</param>
         public void SetLanguage(string languageCode, Action<string> onDeepLinkActivated)
         {
-            m_onDeepLinkActivated = onDeepLinkActivated;
-            native.CallStatic("setLanguage", unityActivity, languageCode, new AndroidDeepLinkCallback(m_onDeepLinkActivated));
+            native.CallStatic("setLanguage", unityActivity, languageCode, new AndroidDeepLinkCallback(onDeepLinkActivated));
         }
 
         /// <summary>
@@ -107,10 +98,9 @@ namespace DALBELIO.Sdk.Unity.Android
             Action<string> onDeepLinkActivated
         )
         {
-            m_onDeepLinkActivated = onDeepLinkActivated;
             // Native code takes the arguments in this exact order, and no activity is passed.
             native.CallStatic("setPortalConfig",
-                redeemCodePageUrl, topUpPageUrl, webSiteUrl, faqPageUrl, noticePageUrl, adsPageUrl, contactUsEmail, new AndroidDeepLinkCallback(m_onDeepLinkActivated)
+                redeemCodePageUrl, topUpPageUrl, webSiteUrl, faqPageUrl, noticePageUrl, adsPageUrl, contactUsEmail, new AndroidDeepLinkCallback(onDeepLinkActivated)
             );
         }
 
@@ -123,8 +113,7 @@ namespace DALBELIO.Sdk.Unity.Android
         /// <param name="onDeepLinkActivated">Result parameter in string</param>
         public void SetEnvironment(string domain, string apiDomain, string loginDomain, Action<string> onDeepLinkActivated)
         {
-            m_onDeepLinkActivated = onDeepLinkActivated;
-            native.CallStatic("setEnvironment", domain, apiDomain, loginDomain, new AndroidDeepLinkCallback(m_onDeepLinkActivated));
+            native.CallStatic("setEnvironment", domain, apiDomain, loginDomain, new AndroidDeepLinkCallback(onDeepLinkActivated));
         }
 
         /// <summary>
@@ -135,8 +124,7 @@ namespace DALBELIO.Sdk.Unity.Android
         /// <param name="onDeepLinkActivated">Result parameter in string</param>
         public void SetUserProfile(string userId, string userSn, Action<string> onDeepLinkActivated)
         {
-            m_onDeepLinkActivated = onDeepLinkActivated;
-            native.CallStatic("setUserProfile", userId, userSn, new AndroidDeepLinkCallback(m_onDeepLinkActivated));
+            native.CallStatic("setUserProfile", userId, userSn, new AndroidDeepLinkCallback(onDeepLinkActivated));
         }
 
         /// <summary>
@@ -145,9 +133,8 @@ namespace DALBELIO.Sdk.Unity.Android
         /// <param name="onDeepLinkActivated">Result parameter in string</param>
         public void InitFloatBall(Action<string> onDeepLinkActivated)
         {
-            m_onDeepLinkActivated = onDeepLinkActivated;
             // The false flag is passed to native code as is.
-            native.CallStatic("initFloatBall", unityActivity, false, new AndroidDeepLinkCallback(m_onDeepLinkActivated));
+            native.CallStatic("initFloatBall", unityActivity, false, new AndroidDeepLinkCallback(onDeepLinkActivated));
         }
 
         /// <summary>
@@ -156,8 +143,7 @@ namespace DALBELIO.Sdk.Unity.Android
         /// <param name="onDeepLinkActivated">Result parameter in string</param>
         public void ShowFloatingBall(Action<string> onDeepLinkActivated)
         {
-            m_onDeepLinkActivated = onDeepLinkActivated;
-            native.CallStatic("showFloatingBall", unityActivity, new AndroidDeepLinkCallback(m_onDeepLinkActivated));
+            native.CallStatic("showFloatingBall", unityActivity, new AndroidDeepLinkCallback(onDeepLinkActivated));
         }
 
         /// <summary>
@@ -166,8 +152,7 @@ namespace DALBELIO.Sdk.Unity.Android
         /// <param name="onDeepLinkActivated">Result parameter in string</param>
         public void HideFloatingBall(Action<string> onDeepLinkActivated)
         {
-            m_onDeepLinkActivated = onDeepLinkActivated;
-            native.CallStatic("hideFloatingBall", new AndroidDeepLinkCallback(m_onDeepLinkActivated));
+            native.CallStatic("hideFloatingBall", new AndroidDeepLinkCallback(onDeepLinkActivated));
         }
 
         /// <summary>
@@ -177,8 +162,7 @@ namespace DALBELIO.Sdk.Unity.Android
         /// <param name="onDeepLinkActivated">Result parameter in string</param>
         public void OpenURL(string url, Action<string> onDeepLinkActivated)
         {
-            m_onDeepLinkActivated = onDeepLinkActivated;
-            native.CallStatic("openURL", unityActivity, url, new AndroidDeepLinkCallback(m_onDeepLinkActivated));
+            native.CallStatic("openURL", unityActivity, url, new AndroidDeepLinkCallback(onDeepLinkActivated));
         }
 
         /// <summary>
@@ -192,8 +176,7 @@ namespace DALBELIO.Sdk.Unity.Android
         {
             // No handler is given, so any native result of the payment open is dropped. The
             // payment result returns to the game through a new deep link instead.
-            m_onDeepLinkActivated = null;
-            native.CallStatic("openURLForPayment", unityActivity, url, paymentId, serviceToken, new AndroidDeepLinkCallback(m_onDeepLinkActivated));
+            native.CallStatic("openURLForPayment", unityActivity, url, paymentId, serviceToken, new AndroidDeepLinkCallback(null));
         }
 
         /// <summary>
@@ -203,10 +186,9 @@ namespace DALBELIO.Sdk.Unity.Android
         /// <param name="onDeepLinkActivated">Result parameter in string</param>
         public void SetToken(string serviceToken, Action<string> onDeepLinkActivated)
         {
-            m_onDeepLinkActivated = onDeepLinkActivated;
             // The new token is stored in native preferences. MobileBridge updates its cache only
             // in this callback.
-            native.CallStatic("setTokenToPreference", unityActivity, serviceToken, new AndroidDeepLinkCallback(m_onDeepLinkActivated));
+            native.CallStatic("setTokenToPreference", unityActivity, serviceToken, new AndroidDeepLinkCallback(onDeepLinkActivated));
         }
 
         /// <summary>
@@ -215,8 +197,7 @@ namespace DALBELIO.Sdk.Unity.Android
         /// <param name="onDeepLinkActivated">Result parameter in string</param>
         public void GetToken(Action<string> onDeepLinkActivated)
         {
-            m_onDeepLinkActivated = onDeepLinkActivated;
-            native.CallStatic("getTokenFromPreference", unityActivity, new AndroidDeepLinkCallback(m_onDeepLinkActivated));
+            native.CallStatic("getTokenFromPreference", unityActivity, new AndroidDeepLinkCallback(onDeepLinkActivated));
         }
 
         /// <summary>
@@ -226,8 +207,7 @@ namespace DALBELIO.Sdk.Unity.Android
         public void CleanToken(Action<string> onDeepLinkActivated)
         {
             // MobileBridge passes null here, so the answer is dropped.
-            m_onDeepLinkActivated = onDeepLinkActivated;
-            native.CallStatic("cleanTokenFromPreference", unityActivity, new AndroidDeepLinkCallback(m_onDeepLinkActivated));
+            native.CallStatic("cleanTokenFromPreference", unityActivity, new AndroidDeepLinkCallback(onDeepLinkActivated));
         }
 
         /// <summary>
@@ -237,8 +217,7 @@ namespace DALBELIO.Sdk.Unity.Android
         /// <param name="onDeepLinkActivated">Result parameter in string</param>
         public void ShowAdsOverlay(string serviceId, Action<string> onDeepLinkActivated)
         {
-            m_onDeepLinkActivated = onDeepLinkActivated;
-            native.CallStatic("showAdsOverlay", unityActivity, serviceId, new AndroidDeepLinkCallback(m_onDeepLinkActivated));
+            native.CallStatic("showAdsOverlay", unityActivity, serviceId, new AndroidDeepLinkCallback(onDeepLinkActivated));
         }
 
         /// <summary>
@@ -248,9 +227,8 @@ namespace DALBELIO.Sdk.Unity.Android
         /// <param name="onDeepLinkActivated">Result parameter in string</param>
         public void SetVersion(string version, Action<string> onDeepLinkActivated)
         {
-            m_onDeepLinkActivated = onDeepLinkActivated;
             native.CallStatic("setVersion",
-                unityActivity, version, new AndroidDeepLinkCallback(m_onDeepLinkActivated)
+                unityActivity, version, new AndroidDeepLinkCallback(onDeepLinkActivated)
             );
         }
 
@@ -260,9 +238,8 @@ namespace DALBELIO.Sdk.Unity.Android
         /// <param name="onDeepLinkActivated">Result parameter in string</param>
         public void GetChannel(Action<string> onDeepLinkActivated)
         {
-            m_onDeepLinkActivated = onDeepLinkActivated;
             native.CallStatic("getChannel",
-                unityActivity, new AndroidDeepLinkCallback(m_onDeepLinkActivated)
+                unityActivity, new AndroidDeepLinkCallback(onDeepLinkActivated)
             );
         }
     }
