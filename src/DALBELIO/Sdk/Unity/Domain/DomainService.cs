@@ -358,12 +358,12 @@ namespace DALBELIO.Sdk.Unity.Domain
             string currentCheckConfigUrl = configUrlList.First();
             Debug.LogFormat("[DALBELIO Unity SDK] Check Config Url {0}", currentCheckConfigUrl);
 
-            Util.APIUtil.Get(currentCheckConfigUrl, "", null, null, RawResponse =>
+            Util.APIUtil.Get(currentCheckConfigUrl, "", null, null, rawResponse =>
             {
-                if (RawResponse.Data != null && RawResponse.Exception == null) 
+                if (rawResponse.Data != null && rawResponse.Exception == null) 
                 {
                     Debug.LogFormat("[DALBELIO Unity SDK] Config Url {0} 's Status : Alive", currentCheckConfigUrl);
-                    callback(RawResponse);
+                    callback(rawResponse);
                 }
                 else
                 {
