@@ -142,8 +142,7 @@ namespace DALBELIO.Sdk.Unity.DataAnalyst {
 				//Mark: 'af_registration_method' should be one of 'DALBELIO', 'facebook', 'twitter', 'google', etc.
 				var eventMap = new Dictionary<string, string> ();
 				eventMap.Add ("af_registration_method", "DALBELIO");
-				// The empty-string concatenation turns the event constant into a plain string.
-				AppsFlyerSDK.AppsFlyer.sendEvent("" + AppsFlyerSDK.AFInAppEvents.COMPLETE_REGISTRATION, eventMap);
+				AppsFlyerSDK.AppsFlyer.sendEvent(AppsFlyerSDK.AFInAppEvents.COMPLETE_REGISTRATION, eventMap);
 			}
 			catch (Exception ex)
 			{
