@@ -5,7 +5,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Battle effects, jobs 11-18. The test is the host: it builds what scenes and prefabs hold.
+// Battle effects. The test is the host: it builds what scenes and prefabs hold.
 public class BattleTests
 {
     static T Make<T>(string name, Transform parent = null, bool active = true) where T : Component

@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 using static CompanionHost;
 
-// The companion screens (jobs 5-10), through the game's own classes as the game joins them;
+// The companion screens, through the game's own classes as the game joins them;
 // CompanionHost plays the editor and the scene, taps are OnClick followed by a frame.
 public class CompanionTests
 {
@@ -37,7 +37,7 @@ public class CompanionTests
     static int Held(string item) => Game.playerInfo.itemDict[item].ItemQTY;
 
     [Fact]
-    public void Job5_ListPage_FillsTheTabsAndBanners()
+    public void ListPage_FillsTheTabsAndBanners()
     {
         var page = Open();
         Assert.Equal(4, page.scrollModule.elementPool.Count);
@@ -61,7 +61,7 @@ public class CompanionTests
     }
 
     [Fact]
-    public void Job5_LockedTab_LowestRarityFirst_DragRecyclesCells()
+    public void LockedTab_LowestRarityFirst_DragRecyclesCells()
     {
         var page = Build();
         var names = new[] { "Dana", "Eve", "Finn", "Gil", "Hana" };
@@ -85,7 +85,7 @@ public class CompanionTests
     }
 
     [Fact]
-    public void Job6_BannerButtons()
+    public void BannerButtons_UnlockAndOpenTheirPages()
     {
         Open();
         Tap(Cell(0).unlockBtn);
@@ -116,7 +116,7 @@ public class CompanionTests
     }
 
     [Fact]
-    public void Job6_Unlock_WithAnOpenCriterion_IsRefusedSilently()
+    public void Unlock_WithAnOpenCriterion_IsRefusedSilently()
     {
         Open();
         Game.playerInfo.itemDict[Shard].ItemQTY = 2; // Bella's criterion is open again
@@ -137,7 +137,7 @@ public class CompanionTests
     }
 
     [Fact]
-    public void Job7_Tutorial_PointsEachStepAtItsButton()
+    public void Tutorial_PointsEachStepAtItsButton()
     {
         var page = Build();
         var tutorial = TutorialManager.CurrentTutorial;
@@ -187,7 +187,7 @@ public class CompanionTests
     }
 
     [Fact]
-    public void Job8_GiftPopup_ListsTheItemsAndTheRecord()
+    public void GiftPopup_ListsTheItemsAndTheRecord()
     {
         Open();
         Tap(Cell(1).giftBtn);
@@ -203,7 +203,7 @@ public class CompanionTests
     }
 
     [Fact]
-    public void Job8_GiftPopup_ShowsALevelUpThatLeavesTheExpUnchanged()
+    public void GiftPopup_ShowsALevelUpThatLeavesTheExpUnchanged()
     {
         Open();
         Tap(Cell(0).unlockBtn);
@@ -219,7 +219,7 @@ public class CompanionTests
     }
 
     [Fact]
-    public void Job9_GiftItem_SetupGiveRedirectAndEffect()
+    public void GiftItem_SetupGiveRedirectAndEffect()
     {
         Open();
         InfoManagerOf<CompanionItemSetting>.instance.InfoMap["i9"] = new CompanionItemSetting { id = "i9", loyaltyReward = 1 };
@@ -247,7 +247,7 @@ public class CompanionTests
     }
 
     [Fact]
-    public void Job10_QuantityPopup_MovesTheQuantityAndSendsTheGift()
+    public void QuantityPopup_MovesTheQuantityAndSendsTheGift()
     {
         Open();
         Tap(Cell(1).giftBtn);
@@ -278,7 +278,7 @@ public class CompanionTests
     }
 
     [Fact]
-    public void Job10_QuantityPopup_FailedSendStaysOpen_OneItemFixesTheSlider()
+    public void QuantityPopup_FailedSendStaysOpen_OneItemFixesTheSlider()
     {
         Open();
         Tap(Cell(1).giftBtn);
